@@ -74,8 +74,10 @@ namespace KNmSopssBD
         #region "AppServer"
 
         /// <summary>
-        /// Forwards to the service and retries once after re-login on a communication failure or
-        /// timeout. A second failure is not caught and reaches the COM caller as it is.
+        /// Forwards to the service and retries once after re-login on a communication failure. A
+        /// second failure is not caught and reaches the COM caller as it is. A timeout is reported
+        /// with the inactivity message and not retried, since the server may already have applied
+        /// the delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -113,20 +115,9 @@ namespace KNmSopssBD
 
                 return pRes;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex1)
             {
-                InicializaServer();
-
-                object pRes;
-
-                pRes = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (pRes == null)
-                {
-                    return DBNull.Value;
-                }
-
-                return pRes;
+                throw new System.Runtime.InteropServices.COMException(ex1.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -582,8 +573,10 @@ namespace KNmSopssBD
         }
 
         /// <summary>
-        /// Retries once after re-login on a communication failure or timeout. The cast is repeated
-        /// inside each catch block because the variables from the try block are out of scope there.
+        /// Retries once after re-login on a communication failure. The cast is repeated inside the
+        /// catch block because the variables from the try block are out of scope there. A timeout
+        /// is reported with the inactivity message and not retried, since the server may already
+        /// have run the statement.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -615,18 +608,9 @@ namespace KNmSopssBD
 
                 return pRes;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-
-                object[] pIn = (object[])pDataIN;
-                object[] pOut;
-
-                int pRes = com.EjecutarSQL(pIn, out pOut, out pStError);
-
-                pDataOUT = (object)pOut;
-
-                return pRes;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -678,7 +662,7 @@ namespace KNmSopssBD
         }
 
         /// <summary>
-        /// Retries once after re-login, like EjecutarSQL.
+        /// Retries once after re-login on a communication failure or timeout.
         /// </summary>
         public int Progreso(object pDataIn, out object pDataOut, out string pStError)
         {
@@ -734,13 +718,18 @@ namespace KNmSopssBD
         #region "IAppServer"
 
         /// <summary>
-        /// Keeps both arguments for reconnects and replaces the channel without closing the
-        /// previous one.
+        /// Keeps both arguments for reconnects and replaces the channel, aborting the previous one,
+        /// which after a failure is usually faulted.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
 
             com = new KactusDiscovery.ServiceWrapper<IKNmSopssWCF>(valueA, valueB).Channel;
         }

@@ -1,4 +1,7 @@
+using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 
 namespace KNmSopssBD.Tests
@@ -34,6 +37,28 @@ namespace KNmSopssBD.Tests
             Assert.Equal(0, client.Procesar(new object[] { "P" }, out object output, out string error));
             Assert.Equal(0, output);
             Assert.NotEmpty(error);
+        }
+
+        /// <summary>Stops the server where it is and gives the client's channel a timeout of a second.</summary>
+        void TimeOutNextCall(KNmSopss client)
+        {
+            server.Pause();
+            ((IContextChannel)typeof(KNmSopss).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client)).OperationTimeout = TimeSpan.FromSeconds(1);
+        }
+
+        [Fact]
+        public void Updates_that_time_out_are_reported_and_not_sent_again()
+        {
+            KNmSopss client = server.LoggedIn();
+            TimeOutNextCall(client);
+            object owner = null;
+            Assert.Contains(Inactivity, Assert.Throws<COMException>(() => client.AS_ApplyUpdates("Empleados", new object[] { "delta" }, 0, out _, ref owner)).Message);
+            server.Restart();
+
+            client = server.LoggedIn();
+            TimeOutNextCall(client);
+            Assert.Contains(Inactivity, Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "UPDATE T SET A = 1" }, out _, out _)).Message);
+            server.Restart();
         }
 
         [Fact]

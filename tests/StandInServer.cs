@@ -54,6 +54,9 @@ namespace KNmSopssBD.Tests
             Assert.True(listening.Task.Wait(TimeSpan.FromSeconds(60)), "the stand-in server did not start");
         }
 
+        /// <summary>Stops the server process where it is, so that no call gets a reply until Restart.</summary>
+        public void Pause() => Process.Start("kill", "-STOP " + process.Id).WaitForExit();
+
         /// <summary>Kills the server, dropping every open connection, and starts it again on the same port.</summary>
         public void Restart()
         {

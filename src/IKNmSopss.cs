@@ -12,7 +12,7 @@ namespace KNmSopssBD
     public interface IKNmSopss
     {
         #region "Interface"
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string address, string service);
         /// <summary>
         /// Its input is kept as the credentials used for automatic re-login after a failure.
         /// </summary>

@@ -41,8 +41,8 @@ namespace KNmSopssBD
         /// Address arguments kept from Set_Appserver so InicializaServer can rebuild the channel
         /// after a failure.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_address;
+        string g_service;
 
         public KNmSopss()
         {
@@ -61,7 +61,7 @@ namespace KNmSopssBD
             // A fresh channel is needed because a channel that threw a CommunicationException is
             // usually faulted and cannot be reused. The service contract requires a session, so
             // the new session has to log in again.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_address, g_service);
 
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -721,17 +721,17 @@ namespace KNmSopssBD
         /// Keeps both arguments for reconnects and replaces the channel, aborting the previous one,
         /// which after a failure is usually faulted.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string address, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_address = address;
+            g_service = service;
 
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
 
-            com = new KactusDiscovery.ServiceWrapper<IKNmSopssWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<IKNmSopssWCF>(address, service).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)

@@ -85,7 +85,7 @@ namespace KNmSopssBD
             {
                 object pRes;
 
-                pRes = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                pRes = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
                 // A null result is returned as DBNull.Value so the COM caller receives a
                 // database-null variant rather than an empty one.
@@ -106,7 +106,7 @@ namespace KNmSopssBD
 
                 object pRes;
 
-                pRes = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                pRes = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
                 if (pRes == null)
                 {
@@ -158,7 +158,7 @@ namespace KNmSopssBD
             try
             {
                 object pRes;
-                pRes = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
+                pRes = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
 
                 Params = "";
 
@@ -173,7 +173,7 @@ namespace KNmSopssBD
                 InicializaServer();
 
                 object pRes;
-                pRes = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
+                pRes = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
 
                 Params = "";
 
@@ -184,7 +184,7 @@ namespace KNmSopssBD
                 InicializaServer();
 
                 object pRes;
-                pRes = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
+                pRes = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
 
                 Params = "";
 
@@ -218,7 +218,7 @@ namespace KNmSopssBD
 
             try
             {
-                return (object)com.AS_DataRequest(ProviderName, p);
+                return com.AS_DataRequest(ProviderName, p);
             }
             catch (FaultException e)
             {
@@ -228,7 +228,7 @@ namespace KNmSopssBD
             {
                 InicializaServer();
 
-                return (object)com.AS_DataRequest(ProviderName, p);
+                return com.AS_DataRequest(ProviderName, p);
             }
             catch (TimeoutException ex1)
             {
@@ -244,7 +244,7 @@ namespace KNmSopssBD
         {
             try
             {
-                return (object)com.AS_GetProviderNames();
+                return com.AS_GetProviderNames();
             }
             catch (FaultException e)
             {
@@ -254,7 +254,7 @@ namespace KNmSopssBD
             {
                 InicializaServer();
 
-                return (object)com.AS_GetProviderNames();
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException ex1)
             {
@@ -270,7 +270,7 @@ namespace KNmSopssBD
         {
             try
             {
-                return (object)com.AS_GetParams(ProviderName, ref OwnerData);
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -280,7 +280,7 @@ namespace KNmSopssBD
             {
                 InicializaServer();
 
-                return (object)com.AS_GetParams(ProviderName, ref OwnerData);
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException ex1)
             {
@@ -296,7 +296,7 @@ namespace KNmSopssBD
         {
             try
             {
-                return (object)com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -306,7 +306,7 @@ namespace KNmSopssBD
             {
                 InicializaServer();
 
-                return (object)com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException ex1)
             {
@@ -364,7 +364,7 @@ namespace KNmSopssBD
 
                 int pValue = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
 
-                p_data_out = (object)pDataOUT;
+                p_data_out = pDataOUT;
 
                 return pValue;
 
@@ -375,7 +375,7 @@ namespace KNmSopssBD
             }
             catch (CommunicationException e)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
 
                 p_txtError = e.Message;
 
@@ -383,7 +383,7 @@ namespace KNmSopssBD
             }
             catch (TimeoutException oEx1)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
 
                 p_txtError = oEx1.Message;
 
@@ -417,7 +417,7 @@ namespace KNmSopssBD
 
                 int pValue = com.Generic(pIn, out pDataOut);
 
-                pDataOUT = (object)pDataOut;
+                pDataOUT = pDataOut;
 
                 return pValue;
             }
@@ -498,7 +498,7 @@ namespace KNmSopssBD
 
                 com.BuscarPathProgramaArreglo(pDataIn, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
 
-                pDataOUT = (object)pDataOut;
+                pDataOUT = pDataOut;
             }
             catch (FaultException e)
             {
@@ -587,7 +587,7 @@ namespace KNmSopssBD
 
                 int pRes = com.EjecutarSQL(pIn, out pOut, out pStError);
 
-                pDataOUT = (object)pOut;
+                pDataOUT = pOut;
 
                 return pRes;
             }
@@ -604,7 +604,7 @@ namespace KNmSopssBD
 
                 int pRes = com.EjecutarSQL(pIn, out pOut, out pStError);
 
-                pDataOUT = (object)pOut;
+                pDataOUT = pOut;
 
                 return pRes;
             }
@@ -631,7 +631,7 @@ namespace KNmSopssBD
 
                 int pRes = com.Procesar(pData, out pOut, out pStError);
 
-                pDataOut = (object)pOut;
+                pDataOut = pOut;
 
                 return pRes;
             }
@@ -641,7 +641,7 @@ namespace KNmSopssBD
             }
             catch (CommunicationException e)
             {
-                pDataOut = (object)0;
+                pDataOut = 0;
 
                 pStError = e.Message;
 
@@ -649,7 +649,7 @@ namespace KNmSopssBD
             }
             catch (TimeoutException oEx1)
             {
-                pDataOut = (object)0;
+                pDataOut = 0;
 
                 pStError = oEx1.Message;
 
@@ -673,7 +673,7 @@ namespace KNmSopssBD
 
                 int pRes = com.Progreso(pData, out pOut, out pStError);
 
-                pDataOut = (object)pOut;
+                pDataOut = pOut;
 
                 return pRes;
             }
@@ -690,7 +690,7 @@ namespace KNmSopssBD
 
                 int pRes = com.Progreso(pData, out pOut, out pStError);
 
-                pDataOut = (object)pOut;
+                pDataOut = pOut;
 
                 return pRes;
             }
@@ -703,7 +703,7 @@ namespace KNmSopssBD
 
                 int pRes = com.Progreso(pData, out pOut, out pStError);
 
-                pDataOut = (object)pOut;
+                pDataOut = pOut;
 
                 return pRes;
             }

@@ -413,11 +413,11 @@ namespace KNmSopssBD
 
             try
             {
-                object[] pDataOut;
+                object[] pOut;
 
-                int pValue = com.Generic(pIn, out pDataOut);
+                int pValue = com.Generic(pIn, out pOut);
 
-                pDataOUT = pDataOut;
+                pDataOUT = pOut;
 
                 return pValue;
             }
@@ -494,11 +494,11 @@ namespace KNmSopssBD
             {
                 object[] pDataIn = (object[])pArrPrograma;
 
-                object[] pDataOut;
+                object[] pOut;
 
-                com.BuscarPathProgramaArreglo(pDataIn, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
+                com.BuscarPathProgramaArreglo(pDataIn, pStParams, pStTipUsua, pStCodUsua, out pOut);
 
-                pDataOUT = pDataOut;
+                pDataOUT = pOut;
             }
             catch (FaultException e)
             {
@@ -524,9 +524,7 @@ namespace KNmSopssBD
             {
                 object[] pData = (object[])pDataIN;
 
-                int pValue = com.GenerarRMT(pData);
-
-                return pValue;
+                return com.GenerarRMT(pData);
             }
             catch (FaultException e)
             {
@@ -550,9 +548,9 @@ namespace KNmSopssBD
         {
             try
             {
-                object[] g_DataIN = (object[])pDataIN;
+                object[] pData = (object[])pDataIN;
 
-                com.AsignaEmpresa(g_DataIN);
+                com.AsignaEmpresa(pData);
             }
             catch (FaultException e)
             {

@@ -72,10 +72,10 @@ namespace KNmSopssBD.Tests
         /// <summary>A KNmSopss as the client program sets it up: Set_Appserver, then a good login.</summary>
         public KNmSopss LoggedIn()
         {
-            KNmSopss server = new KNmSopss();
-            server.Set_Appserver(Address, "KNmSopss");
-            Assert.Equal(0, server.ProgramLogin(new object[] { "ana", "secreto" }, out _, out _));
-            return server;
+            KNmSopss client = new KNmSopss();
+            client.Set_Appserver(Address, "KNmSopss");
+            Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "secreto" }, out _, out _));
+            return client;
         }
 
         public void Dispose()
